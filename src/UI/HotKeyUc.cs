@@ -83,10 +83,5 @@ namespace ValriVik.UI
                 m_winKeyDown = false;
             }
         }
-
-        protected override bool IsInputKey(Keys keyData)
-        {
-            return true;
-        }
     }
 }
