@@ -77,9 +77,6 @@ namespace ValriVik.UI
         private static extern IntPtr CallNextHookEx(IntPtr hhk, int nCode, IntPtr wParam, IntPtr lParam);
 
         [DllImport("user32.dll")]
-        private static extern IntPtr GetForegroundWindow();
-
-        [DllImport("user32.dll")]
         private static extern bool PostMessage(IntPtr hWnd, int Msg, IntPtr wParam, IntPtr lParam);
 
         public FrmMain()
@@ -288,7 +285,7 @@ namespace ValriVik.UI
             {
                 if (p_mode == WorkKeyModeEnum.virtuallang)
                 {
-                    PostMessage(GetForegroundWindow(), WM_INPUTLANGCHANGEREQUEST, (IntPtr)INPUTLANGCHANGE_FORWARD, IntPtr.Zero);
+                    PostMessage(LangMarkerMgr.GetForegroundWindow(), WM_INPUTLANGCHANGEREQUEST, (IntPtr)INPUTLANGCHANGE_FORWARD, IntPtr.Zero);
                     return;
                 }
                 if (p_mode == WorkKeyModeEnum.snippetLoadlang)
