@@ -3,6 +3,7 @@ using System.Timers;
 using System.Speech.Synthesis;
 using System.Speech.Recognition;
 using System.Linq;
+using ValriVik.SDKCommon.Common;
 using ValriVik.UI;
 
 namespace ValriVik
@@ -84,6 +85,8 @@ namespace ValriVik
                     {
                         clapDetector.UnloadGrammar(dictationGrammar);
                         clapDetector.AudioLevelUpdated -= recognizer_AudioLevelUpdated;
+                        // Stops recognition and releases the microphone.
+                        clapDetector.Dispose();
                     }
                     // After this, a later enable call creates a new engine.
                     clapDetector = null;
@@ -92,6 +95,13 @@ namespace ValriVik
             }
             catch (Exception ex)
             {
+                // A start that failed leaves no engine behind, so a later enable call tries again.
+                if (isEnable && clapDetector != null)
+                {
+                    clapDetector.Dispose();
+                    clapDetector = null;
+                }
+                Logger.Instance.Log(ex, "CreateSpeechRecognitionEngine");
             }
         }
 
@@ -135,11 +145,8 @@ namespace ValriVik
                 {
                     // Loud sounds can sometimes trigger at consecutive levels over 200 which causes a false + but clapping sounds clearly greater than 600
                     dt = DateTime.Now;
-                    // Time of day in milliseconds, e.g. 10:00:01.250 gives 36001250. The date is
-                    // ignored, so only the clock time of the two claps is compared.
-                    long dt_time = (dt.Hour * 3600 + dt.Minute * 60 + dt.Second) * 1000 + dt.Millisecond;
-                    long od_time = (olddt.Hour * 3600 + olddt.Minute * 60 + olddt.Second) * 1000 + olddt.Millisecond;
-                    long time_dif = dt_time - od_time;
+                    // Milliseconds since the previous loud sample, across midnight too.
+                    long time_dif = (long)(dt - olddt).TotalMilliseconds;
 
                     //	Double clap when minimum 100 ms passed and less than lessthan _double_clap_time_interval between the 2 claps
                     if ((100 < time_dif) && (time_dif < _double_clap_time_interval) && (!secondclap))

@@ -55,10 +55,11 @@ namespace System.Speech.Recognition
         public int AudioLevel { get; private set; }
     }
 
-    public class SpeechRecognitionEngine
+    public class SpeechRecognitionEngine : IDisposable
     {
         private const int FrameMilliseconds = 100;
         private string m_inputPath;
+        private volatile bool m_disposed;
 
         public event EventHandler<AudioLevelUpdatedEventArgs> AudioLevelUpdated;
 
@@ -75,7 +76,13 @@ namespace System.Speech.Recognition
             m_inputPath = Environment.GetEnvironmentVariable("SPEECH_INPUT_WAV");
         }
 
-        /// <summary>Reads the input on a background thread until it ends.</summary>
+        /// <summary>Stops reading the input, within one frame.</summary>
+        public void Dispose()
+        {
+            m_disposed = true;
+        }
+
+        /// <summary>Reads the input on a background thread until it ends or the engine is disposed.</summary>
         public void RecognizeAsync(RecognizeMode mode)
         {
             if (string.IsNullOrEmpty(m_inputPath))
@@ -113,7 +120,7 @@ namespace System.Speech.Recognition
                 for (int frame = 1; ; frame++)
                 {
                     byte[] samples = reader.ReadBytes(frameBytes);
-                    if (samples.Length < 2)
+                    if (samples.Length < 2 || m_disposed)
                     {
                         return;
                     }

@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
 using System.Threading;
 using ValriVik.SDKCommon.Common;
 using Xunit;
@@ -54,6 +57,20 @@ namespace ValriVik.Tests
             return length;
         }
 
+        [DllImport("libc")]
+        private static extern int readlink(string p_path, byte[] p_target, int p_size);
+
+        /// <summary>How many of this process's open files are the given file.</summary>
+        private static int OpenHandles(string p_path)
+        {
+            var target = new byte[4096];
+            return Directory.GetFileSystemEntries("/proc/self/fd").Count(fd =>
+            {
+                int length = readlink(fd, target, target.Length);
+                return length > 0 && Encoding.UTF8.GetString(target, 0, length) == p_path;
+            });
+        }
+
         [Theory]
         [InlineData(300, true, "ba")]
         [InlineData(800, true, "ab")]
@@ -73,6 +90,20 @@ namespace ValriVik.Tests
             Thread.Sleep(length + 300);
             m_app.Ui(() => m_app.Form.chkClaps.Checked = false);
             Assert.Equal(p_expected, m_app.Clipboard);
+        }
+
+        [Fact]
+        public void TurningClapsOff_ReleasesTheMicrophone()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "valrivik-release.wav");
+            WriteClaps(path, 3000);
+            Environment.SetEnvironmentVariable("SPEECH_INPUT_WAV", path);
+            foreach (bool on in new[] { true, false, true, false })
+            {
+                m_app.Ui(() => m_app.Form.chkClaps.Checked = on);
+                Thread.Sleep(400);
+                Assert.Equal(on ? 1 : 0, OpenHandles(path));
+            }
         }
     }
 }
