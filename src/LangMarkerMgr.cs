@@ -61,7 +61,7 @@ namespace ValriVik
         {
             // One-shot: stopping first means each show gives exactly one hide after 500 ms.
             timerHide.Stop();
-            m_frmLangMarker.Invoke(new dlgmsetxVisible(setxVisible), false);
+            m_frmLangMarker.Invoke(new SetVisibleHandler(SetVisible), false);
         }
 
         private bool isMouseUP = false;
@@ -71,7 +71,7 @@ namespace ValriVik
             isMouseUP = true;
         }
 
-        public void DOIRFROMLEFTDown()
+        public void OnLeftButtonDown()
         {
             System.Console.WriteLine("=======DOIRFROMLEFTDown======");
             if (MenuItemHelper.Instance.FrmMain.IsEnabled
@@ -92,10 +92,10 @@ namespace ValriVik
 
             }
 
-            DOIT(handle);
+            CheckTitleDrag(handle);
 
         }
-        public void DOIRFROMLEFTUp()
+        public void OnLeftButtonUp()
         {
             System.Console.WriteLine("=======DOIRFROMLEFTUp======");
             if (MenuItemHelper.Instance.FrmMain.IsEnabled
@@ -135,7 +135,7 @@ namespace ValriVik
             // process name comes back empty.
             if (process.ToLower().Contains("explorer") | process == string.Empty)
             {
-                m_frmLangMarker.Invoke(new dlgmsetxVisible(setxVisible), false);
+                m_frmLangMarker.Invoke(new SetVisibleHandler(SetVisible), false);
                 return;
             }
             EvaluateCaretPosition();
@@ -146,9 +146,9 @@ namespace ValriVik
                 // The low 16 bits hold the language identifier used to build the culture; for
                 // example, 0x0409 gives "EN".
                 ushort langid = (ushort)activeLang;
-                var englishLang = new CultureInfo(langid);
-                var lang = englishLang.TwoLetterISOLanguageName.ToUpper();
-                m_frmLangMarker.Invoke(new dlgm(dlg), lang);
+                var culture = new CultureInfo(langid);
+                var lang = culture.TwoLetterISOLanguageName.ToUpper();
+                m_frmLangMarker.Invoke(new ShowLangHandler(ShowLang), lang);
             }
             catch (Exception Exc)
             {
@@ -159,7 +159,7 @@ namespace ValriVik
         /// <summary>
         /// Runs on the form's thread through Invoke.
         /// </summary>
-        private void dlg(string lang)
+        private void ShowLang(string lang)
         {
             // The Caps Lock state is read at show time, so a bold label means it was on when the
             // button was released.
@@ -180,9 +180,9 @@ namespace ValriVik
             Application.DoEvents();
             timerHide.Start();
         }
-        public delegate void dlgm(string lang);
+        public delegate void ShowLangHandler(string lang);
 
-        private void setxVisible(bool visible)
+        private void SetVisible(bool visible)
         {
             if (!visible)
             {
@@ -193,32 +193,32 @@ namespace ValriVik
             m_frmLangMarker.Visible = visible;
         }
 
-        public delegate void dlgmsetxVisible(bool visible);
+        public delegate void SetVisibleHandler(bool visible);
 
-        void setxy(int x, int y)
+        void SetLocation(int x, int y)
         {
             m_frmLangMarker.Left = x;
             m_frmLangMarker.Top = y;
         }
 
-        public delegate void dlgmsetxy(int x, int y);
+        public delegate void SetLocationHandler(int x, int y);
 
         private void AdjustUI()
         {
-            Rectangle rWa = SystemInformation.WorkingArea;
+            Rectangle workingArea = SystemInformation.WorkingArea;
             //Validate Width
-            if (!(caretPosition.X + m_frmLangMarker.Width <= rWa.Width))
+            if (!(caretPosition.X + m_frmLangMarker.Width <= workingArea.Width))
             {
                 caretPosition.X = caretPosition.X - m_frmLangMarker.Width - 50;
             }
 
             //Validate Height
-            if (!(caretPosition.Y + m_frmLangMarker.Height <= rWa.Height))
+            if (!(caretPosition.Y + m_frmLangMarker.Height <= workingArea.Height))
             {
                 caretPosition.Y = caretPosition.Y - m_frmLangMarker.Height - 50;
             }
 
-            m_frmLangMarker.Invoke(new dlgmsetxy(setxy), caretPosition.X, caretPosition.Y);
+            m_frmLangMarker.Invoke(new SetLocationHandler(SetLocation), caretPosition.X, caretPosition.Y);
         }
 
         private void EvaluateCaretPosition()
@@ -292,7 +292,7 @@ namespace ValriVik
         /// Detects a title-bar drag by watching the window's left edge change between presses: two
         /// or more different recorded lefts mark a move.
         /// </summary>
-        void DOIT(int handle)
+        void CheckTitleDrag(int handle)
         {
             if (handle > 0)
             {
@@ -326,11 +326,11 @@ namespace ValriVik
         {
             int hWnd = 0;
 
-            StringBuilder Buff = new StringBuilder(256);
+            StringBuilder title = new StringBuilder(256);
             hWnd = (int)GetForegroundWindow();
             // A window with no title text yields an empty name, and the caller treats that as
             // "hide".
-            if (GetWindowText(hWnd, Buff, 256) > 0)
+            if (GetWindowText(hWnd, title, 256) > 0)
             {
                 uint pid;
                 uint id = GetWindowThreadProcessId(hWnd, out pid);

@@ -247,18 +247,18 @@ namespace ValriVik.UI
                     {
                         case WM_LBUTTONDOWN:
                             marker.isLeftButtonClicked = true;
-                            marker.DOIRFROMLEFTDown();
+                            marker.OnLeftButtonDown();
                             break;
                         case WM_MOUSEMOVE:
                             if (marker.isLeftButtonClicked)
                             {
-                                marker.DOIRFROMLEFTDown();
+                                marker.OnLeftButtonDown();
                             }
                             break;
                         case WM_LBUTTONUP:
                             marker.isLeftButtonClicked = false;
                             marker.MouseLeftUp();
-                            marker.DOIRFROMLEFTUp();
+                            marker.OnLeftButtonUp();
                             break;
                     }
                 }
