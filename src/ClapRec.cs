@@ -15,10 +15,10 @@ namespace ValriVik
     class ClapRec
     {
         //Only the last 10 values have been processed
-        static float median = 1;
+        static float averageLevel = 1;
         static int count = 1;
-        static System.Timers.Timer aTimer;                                  //timer is used to activate  double clap based speech recognition for short period of time
-        static System.Speech.Recognition.SpeechRecognitionEngine clapDetector;
+        static Timer listenTimer;                                  //timer is used to activate  double clap based speech recognition for short period of time
+        static SpeechRecognitionEngine clapDetector;
         static bool secondclap = false;
         static DateTime olddt = DateTime.Now;
         static DateTime dt;
@@ -65,7 +65,7 @@ namespace ValriVik
                     if (clapDetector != null || !m_frmMain.IsEnabled)
                         return;
 
-                    clapDetector = new System.Speech.Recognition.SpeechRecognitionEngine();
+                    clapDetector = new SpeechRecognitionEngine();
                     //Uses a dictation symbol grammar as room sound will err to such foreign language voices
                     try
                     {
@@ -141,7 +141,7 @@ namespace ValriVik
             {
                 // The threshold is added to the running average, so steady background noise raises
                 // the level a clap has to reach.
-                if (e.AudioLevel >= (_volume_treshold + median))
+                if (e.AudioLevel >= (_volume_treshold + averageLevel))
                 {
                     // Loud sounds can sometimes trigger at consecutive levels over 200 which causes a false + but clapping sounds clearly greater than 600
                     dt = DateTime.Now;
@@ -155,9 +155,9 @@ namespace ValriVik
                         // later. A new timer is created for each double clap.
                         secondclap = true;
                         Console.WriteLine("DOUBLE CLAP DETECTED. I'm listening...");
-                        aTimer = new System.Timers.Timer(1000);  //Tiggered by the timer to allow command recognition for only 1 second
-                        aTimer.Elapsed += new ElapsedEventHandler(OnTimedEvent);
-                        aTimer.Enabled = true;
+                        listenTimer = new Timer(1000);  //Tiggered by the timer to allow command recognition for only 1 second
+                        listenTimer.Elapsed += new ElapsedEventHandler(OnTimedEvent);
+                        listenTimer.Enabled = true;
                         try
                         {
                             // Detection always runs, but the chosen action only runs when the form
@@ -174,10 +174,11 @@ namespace ValriVik
                     olddt = dt;
                 }
                 // Running average of recent audio levels. count climbs to 10 and then resets to 0,
-                // so the next sample replaces the average outright: (0 * median + level) / 1 =
-                // level. Example: median 2, count 1, level 4 gives (2 + 4) / 2 = 3 and count 2.
+                // so the next sample replaces the average outright: (0 * averageLevel + level) / 1
+                // = level. Example: averageLevel 2, count 1, level 4 gives (2 + 4) / 2 = 3 and
+                // count 2.
                 // The 0.1 floor keeps the average from dropping to zero.
-                median = Math.Max((count * median + e.AudioLevel) / ++count, 0.1f);
+                averageLevel = Math.Max((count * averageLevel + e.AudioLevel) / ++count, 0.1f);
                 if (count == 10) count = 0;
 
             }
@@ -187,7 +188,7 @@ namespace ValriVik
         {
             Console.WriteLine("I'm not listening anymore. Please do a double clap to activate me again");
             // Stopping the timer makes it fire only once.
-            aTimer.Stop();
+            listenTimer.Stop();
             secondclap = false;
         }
     }
