@@ -11,7 +11,6 @@ using ValriVik.UI;
 using ValriVik.BIS;
 using System.Globalization;
 using System.Diagnostics;
-using System.Threading;
 
 namespace ValriVik
 {
@@ -23,8 +22,8 @@ namespace ValriVik
     {
         public bool isLeftButtonClicked = false;
         private static LangMarkerMgr m_instance = new LangMarkerMgr();
-        System.Timers.Timer timerHide = new System.Timers.Timer { };
-        ValriVik.UI.frmLangMarker m_frmLangMarker = null;
+        System.Timers.Timer timerHide = new System.Timers.Timer();
+        frmLangMarker m_frmLangMarker = null;
         IntPtr m_frmLangMarker_Handle = default(IntPtr);
         Size m_normalSize = default(Size);
         Size m_boldSize = default(Size);
@@ -44,7 +43,7 @@ namespace ValriVik
 
         public void Init()
         {
-            m_frmLangMarker = new ValriVik.UI.frmLangMarker();
+            m_frmLangMarker = new frmLangMarker();
             // Reading Handle forces window creation here, so later Invoke calls have a handle and
             // the foreground comparison has a value.
             m_frmLangMarker_Handle = m_frmLangMarker.Handle; 
@@ -268,8 +267,8 @@ namespace ValriVik
 
         [DllImport("user32.dll", EntryPoint = "GetForegroundWindow")]
         public static extern IntPtr GetForegroundWindow();
-        [System.Runtime.InteropServices.DllImport("user32.dll", EntryPoint = "ClientToScreen")]
-        public static extern bool ClientToScreen(IntPtr hWnd, out System.Drawing.Point position);
+        [DllImport("user32.dll", EntryPoint = "ClientToScreen")]
+        public static extern bool ClientToScreen(IntPtr hWnd, out Point position);
 
         /// <summary>
         /// Unsigned fields match the native layout size, but a negative coordinate would read as a
@@ -324,17 +323,14 @@ namespace ValriVik
         }
         private string GetActiveProcess()
         {
-            int hWnd = 0;
-
             StringBuilder title = new StringBuilder(256);
-            hWnd = (int)GetForegroundWindow();
+            int hWnd = (int)GetForegroundWindow();
             // A window with no title text yields an empty name, and the caller treats that as
             // "hide".
-            if (GetWindowText(hWnd, title, 256) > 0)
+            if (GetWindowText(hWnd, title, title.Capacity) > 0)
             {
                 uint pid;
-                uint id = GetWindowThreadProcessId(hWnd, out pid);
-                var cur = Thread.CurrentThread;
+                GetWindowThreadProcessId(hWnd, out pid);
                 return Process.GetProcessById((Int32)pid).ProcessName;
             }
             else
@@ -345,7 +341,7 @@ namespace ValriVik
         {
             guiInfo = new GUITHREADINFO();
             // cbSize must be set before the call, or GetGUIThreadInfo rejects the structure.
-            guiInfo.cbSize = (uint)System.Runtime.InteropServices.Marshal.SizeOf(guiInfo);
+            guiInfo.cbSize = (uint)Marshal.SizeOf(guiInfo);
             // Thread id 0 asks for the foreground thread, so the caret of another process can be
             // read.
             GetGUIThreadInfo(0, out guiInfo);
